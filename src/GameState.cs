@@ -70,10 +70,7 @@ public class GameState : MonoBehaviour
         }
         else
         {
-            // While time remains this forces the time scale back to 1 every physics step, so it
-            // can override a pause set elsewhere.
             gameOverMenu.SetActive(false);
-            Time.timeScale = 1;
         }
     }
     private float TimeCounter()
