@@ -70,7 +70,6 @@ public static class Scenes
         Arena.sampleResolution = 10;
         Arena.beatTime = 3;
         Arena.lerpTime = 0.5f;
-        Arena.changeColor = true;
         Arena.colorTime = 2;
         Arena.colorRange = new Vector2(0, 0.3f);
         AudioSource music = Arena.gameObject.AddComponent<AudioSource>();

@@ -50,8 +50,8 @@ namespace UnityEngine
                 b.started = true;
                 Send(b, "Start");
             }
-            fixedTime += seconds * Time.timeScale;
             Time.deltaTime = seconds * Time.timeScale;
+            fixedTime += Time.deltaTime;
             while (fixedTime >= Time.fixedDeltaTime)
             {
                 fixedTime -= Time.fixedDeltaTime;
@@ -146,6 +146,8 @@ namespace UnityEngine
             return new Vector3((a.size.x + b.size.x) / 2 - MathF.Abs(d.x), (a.size.y + b.size.y) / 2 - MathF.Abs(d.y), (a.size.z + b.size.z) / 2 - MathF.Abs(d.z));
         }
 
+        static bool Apart(Vector3 overlap) => overlap.x <= 0 || overlap.y <= 0 || overlap.z <= 0;
+
         /// <summary>
         /// Gravity and velocity, then every pair of overlapping colliders of different hierarchies with a Rigidbody on
         /// one side, in the order the colliders were made: triggers get OnTriggerStay on both sides; solid pairs are
@@ -170,7 +172,7 @@ namespace UnityEngine
                         continue;
                     }
                     Vector3 o = Overlap(a.collider, b.collider);
-                    if (o.x <= 0 || o.y <= 0 || o.z <= 0)
+                    if (Apart(o))
                     {
                         continue;
                     }
@@ -205,7 +207,7 @@ namespace UnityEngine
         static void PushApart(Collider a, Collider b, Rigidbody bodyA, Rigidbody bodyB)
         {
             Vector3 o = Overlap(a, b);
-            if (o.x <= 0 || o.y <= 0 || o.z <= 0)
+            if (Apart(o))
             {
                 return;
             }
