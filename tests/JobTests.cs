@@ -131,6 +131,7 @@ public class JobTests
     [Fact]
     public void ArenaWithMicrophonePlaysItsClipInALoopInsteadOfTheMusic()
     {
+        Scenes.Register();
         Engine.Reset();
         SceneManager.LoadScene(2);
         Engine.Frame(1 / 60f);
