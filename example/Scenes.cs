@@ -96,9 +96,9 @@ public static class Scenes
             c.anim = p.AddComponent<Animator>();
             c.playerId = id;
             c.moveSpeed = 400;
-            c.jumpSpeed = 15000;
+            c.jumpSpeed = 12500;
             c.maxSpeed = 8;
-            c.dividingSpeed = 1;
+            c.dividingSpeed = 1.1f;
             c.bumpForce = 2;
             c.pushExplosionForce = 2.5f;
             c.starParticles = stars;

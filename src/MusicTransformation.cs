@@ -130,12 +130,12 @@ public class MusicTransformation : MonoBehaviour {
             // Distance from the world origin picks the spectrum bin, so inner cubes follow low
             // frequencies and edge cubes high ones; the grid must stay centred on the origin.
             float magnitude = new Vector2(i.transform.position.x, i.transform.position.z).magnitude;
-            // The bin index minus arraySafeZone must stay within 0 to Length-1; distance 0 with a
-            // safe zone above 0, or the far corner, can go out of range.
+            // arraySafeZone keeps the far corner's bin below Length; the bin index stops at 0 for the
+            // centre cube of an odd grid.
             i.transform.position = Vector3.Lerp(i.transform.position,
                  new Vector3(i.transform.position.x, 0.5f + exponentialCoefficient * Mathf.Exp(magnitude) +
-                spectrumAmplitude * Mathf.Abs(spectrumData[Mathf.RoundToInt(magnitude * (spectrumData.Length / maxMagnitude)) - arraySafeZone]) +
-                volumeAmplitude * Mathf.Abs(volumeData[Mathf.RoundToInt(magnitude * (volumeData.Length / maxMagnitude)) - arraySafeZone]), i.transform.position.z), lerpTime);
+                spectrumAmplitude * Mathf.Abs(spectrumData[Mathf.Max(0, Mathf.RoundToInt(magnitude * (spectrumData.Length / maxMagnitude)) - arraySafeZone)]) +
+                volumeAmplitude * Mathf.Abs(volumeData[Mathf.Max(0, Mathf.RoundToInt(magnitude * (volumeData.Length / maxMagnitude)) - arraySafeZone)]), i.transform.position.z), lerpTime);
         }
         yield return wait;
     }

@@ -96,6 +96,7 @@ public class MyCharacter : MonoBehaviour
         {
             deaths++;
             transform.position = new Vector3(0, 6, 0);
+            rb.velocity = new Vector3(0, 0, 0);
             isFalling = false;
         }
         if (player.GetButtonDown("Pause"))
@@ -135,9 +136,9 @@ public class MyCharacter : MonoBehaviour
     {
         if (player.GetButtonDown("Jump") && grounded == true && jumpTimer <= 0)
         {
-            // The jump is a single frame's force scaled by deltaTime, so its height varies with
-            // frame rate; jumpSpeed has to be large to compensate.
-            rb.AddForce(Vector3.up * jumpSpeed * Time.deltaTime);
+            // The jump is a single frame's force scaled by the physics step, so its height does not
+            // vary with frame rate; jumpSpeed has to be large to compensate.
+            rb.AddForce(Vector3.up * jumpSpeed * Time.fixedDeltaTime);
             grounded = false;
             jumpTimer = 1.5f;
             anim.SetTrigger("Jump");
@@ -194,12 +195,11 @@ public class MyCharacter : MonoBehaviour
         }
         else if(Mathf.Abs(rb.velocity.x) > maxSpeed || Mathf.Abs(rb.velocity.z) > maxSpeed)
         { 
-            // Divides by dividingSpeed and also multiplies by deltaTime, so at 60 fps the speed
-            // drops to about 1/(60·dividingSpeed) of what it was, nearly a dead stop.
-            rb.velocity = new Vector3(rb.velocity.x / dividingSpeed * Time.deltaTime, rb.velocity.y, rb.velocity.z / dividingSpeed * Time.deltaTime);
+            // Divides by dividingSpeed each frame until the speed is back under maxSpeed.
+            rb.velocity = new Vector3(rb.velocity.x / dividingSpeed, rb.velocity.y, rb.velocity.z / dividingSpeed);
             anim.SetBool("isWalking", true);
         }
-        else if(Mathf.Abs(rb.velocity.x) <= .1f || Mathf.Abs(rb.velocity.z) <= .1f)
+        else if(Mathf.Abs(rb.velocity.x) <= .1f && Mathf.Abs(rb.velocity.z) <= .1f)
         {
             anim.SetBool("isWalking", false);
         }

@@ -202,6 +202,7 @@ namespace UnityEngine
         public static float Exp(float power) => MathF.Exp(power);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
     }
 
     public static class Random

@@ -154,6 +154,12 @@ public class JobTests
         AudioListener.volume = 0;
         Run(2);
         Assert.All(Cubes(), c => Assert.Equal(0.5f, c.position.y, 4));
+        SceneManager.LoadScene(2);
+        Engine.Frame(1 / 60f);
+        Scenes.Arena.resolution = 9;
+        Scenes.Arena.arraySafeZone = 1;
+        Run(1);
+        Assert.Equal(81, Cubes().Length);
     }
 
     [Fact]
@@ -216,8 +222,8 @@ public class JobTests
         Run(1.2f);
         Assert.True(Body(0).velocity.z > Character(0).maxSpeed);
         Stick(0, 0, 0);
-        Run(1 / 60f);
-        Assert.True(Body(0).velocity.z < 1);
+        Run(0.1f);
+        Assert.InRange(Body(0).velocity.z, Character(0).maxSpeed / 2, Character(0).maxSpeed);
     }
 
     [Fact]
@@ -246,13 +252,18 @@ public class JobTests
         float ground = Position(1).y;
         Assert.True(Character(1).grounded);
         Press(1, "Jump");
-        Assert.True(Body(1).velocity.y > 3 && Character(1).anim.GetBool("Jump"));
+        float jump = Body(1).velocity.y;
+        Assert.True(jump > 3 && Character(1).anim.GetBool("Jump"));
         Assert.Same(Character(1).jumpSounds[0], Character(1).GetComponent<AudioSource>().clip);
         Run(0.4f);
         Assert.True(Position(1).y > ground + 1);
         Run(1);
         Assert.Equal(ground, Position(1).y, 1);
         Assert.True(Character(1).grounded);
+        Run(0.2f);
+        ReInput.players.GetPlayer(1).Press("Jump");
+        Engine.Frame(1 / 30f);
+        Assert.Equal(jump, Body(1).velocity.y, 1);
     }
 
     [Fact]
