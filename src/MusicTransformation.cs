@@ -125,17 +125,17 @@ public class MusicTransformation : MonoBehaviour {
         spectrumData = GetRawSpectrumData();
         AudioListener.GetOutputData(volumeData, 0);
 
-        foreach (Transform i in transform)
+        foreach (Transform child in transform)
         {
             // Distance from the world origin picks the spectrum bin, so inner cubes follow low
             // frequencies and edge cubes high ones; the grid must stay centred on the origin.
-            float magnitude = new Vector2(i.transform.position.x, i.transform.position.z).magnitude;
+            float magnitude = new Vector2(child.transform.position.x, child.transform.position.z).magnitude;
             // arraySafeZone keeps the far corner's bin below Length; the bin index stops at 0 for the
             // centre cube of an odd grid.
-            i.transform.position = Vector3.Lerp(i.transform.position,
-                 new Vector3(i.transform.position.x, 0.5f + exponentialCoefficient * Mathf.Exp(magnitude) +
+            child.transform.position = Vector3.Lerp(child.transform.position,
+                 new Vector3(child.transform.position.x, 0.5f + exponentialCoefficient * Mathf.Exp(magnitude) +
                 spectrumAmplitude * Mathf.Abs(spectrumData[Mathf.Max(0, Mathf.RoundToInt(magnitude * (spectrumData.Length / maxMagnitude)) - arraySafeZone)]) +
-                volumeAmplitude * Mathf.Abs(volumeData[Mathf.Max(0, Mathf.RoundToInt(magnitude * (volumeData.Length / maxMagnitude)) - arraySafeZone)]), i.transform.position.z), lerpTime);
+                volumeAmplitude * Mathf.Abs(volumeData[Mathf.Max(0, Mathf.RoundToInt(magnitude * (volumeData.Length / maxMagnitude)) - arraySafeZone)]), child.transform.position.z), lerpTime);
         }
         yield return wait;
     }
@@ -153,9 +153,9 @@ public class MusicTransformation : MonoBehaviour {
     {
         WaitForSeconds wait = new WaitForSeconds(colorTime);
 
-        foreach (Transform i in transform)
+        foreach (Transform child in transform)
         {
-            Renderer rend = i.GetComponent<Renderer>();
+            Renderer rend = child.GetComponent<Renderer>();
             if (uniformColor)
             {
                 rend.material.color = new Color(0.21f +
