@@ -11,8 +11,8 @@ public class MyCharacter : MonoBehaviour
     public float moveSpeed = 3.0f;
     public float rotationSpeed = 10.0f;
     private int deaths;
-    public int playerId;
     // Rewired id for the player.
+    public int playerId;
     public GameObject starParticles;
     public Transform animationPos;
 
@@ -26,8 +26,8 @@ public class MyCharacter : MonoBehaviour
     // The Rewired Player
     private Player player;
 
-    // The movement vector of the player
     private Rigidbody rb;
+    // The movement vector of the player
     private Vector3 moveVector;
     public bool grounded;
     float jumpTimer;
