@@ -152,8 +152,8 @@ public class MyCharacter : MonoBehaviour
             anim.SetTrigger("Attack");
             attackTimer = 1.7f;
             isAttacking = true;
-            GameObject star = Instantiate(starParticles, animationPos.position, Quaternion.identity);
-            GameObject star2 = Instantiate(starParticles, animationPos.position, Quaternion.identity);
+            Instantiate(starParticles, animationPos.position, Quaternion.identity);
+            Instantiate(starParticles, animationPos.position, Quaternion.identity);
             // attackTimer was just set to 1.7, so this branch does not run; isAttacking is cleared
             // in OnTriggerStay once the trigger touches something that is not a player.
             if (attackTimer <= 0)
