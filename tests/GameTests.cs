@@ -9,8 +9,8 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each job through the example's scenes and the engine's frame loop, with input through Rewired.</summary>
-public class JobTests
+/// <summary>The game played through the example's scenes and the engine's frame loop, with input through Rewired.</summary>
+public class GameTests
 {
     static void Load(int scene)
     {
